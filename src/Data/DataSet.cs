@@ -8,7 +8,7 @@ namespace GenEngAttr.Data
     public class DataSet
     {
         public const int TopN = 10;
-        public static string GenAttrDir = @"c:\GenEngAttr\data\";
+        public static string GenAttrDir = @"c:/GenEngAttr/data/";
         /// <summary>
         /// Falls back to ReadNTest while no count is stored; ReadNTest stores it only when it reads
         /// the ids, not on a cache hit.
@@ -24,7 +24,7 @@ namespace GenEngAttr.Data
         {
             get
             {
-                return GenAttrDir + @"submits\";
+                return GenAttrDir + @"submits/";
             }
         }
 
@@ -32,28 +32,28 @@ namespace GenEngAttr.Data
         {
             get
             {
-                return GenAttrDir + @"cache\";
+                return GenAttrDir + @"cache/";
             }
         }
         public static string GenAttrInputsDir
         {
             get
             {
-                return GenAttrCacheDir + @"inputs\";
+                return GenAttrCacheDir + @"inputs/";
             }
         }
         public static string GenAttrFeaturesDir
         {
             get
             {
-                return GenAttrCacheDir + @"features\";
+                return GenAttrCacheDir + @"features/";
             }
         }
         public static string GenAttrOutModelsDir
         {
             get
             {
-                return GenAttrCacheDir + @"outmodels\";
+                return GenAttrCacheDir + @"outmodels/";
             }
         }
 
@@ -104,7 +104,7 @@ namespace GenEngAttr.Data
         {
             if (args.Length != 0 && !args.Last().StartsWith("-"))
             {
-                string dir = args.Last() + @"\";
+                string dir = args.Last() + @"/";
                 if (File.Exists(dir + "train_values.csv"))
                 {
                     DataSet.GenAttrDir = dir;
@@ -118,7 +118,7 @@ namespace GenEngAttr.Data
         {
             // Cache files are keyed by file name only, so equal names in different directories
             // share a cache entry.
-            return GenAttrInputsDir + @"\" + Path.GetFileName(fileName);
+            return GenAttrInputsDir + @"/" + Path.GetFileName(fileName);
         }
         /// <summary>
         /// Cached in a one-int file so later runs skip reading the whole test table.
@@ -321,7 +321,7 @@ namespace GenEngAttr.Data
                 return;
             string[] ids = ReadIds(false);
             // File names carry the current time, so each save writes a new file.
-            string outputFileName = GenAttrSubmitDir + string.Format("\\ga_{0}.csv", DateTime.Now.ToString(Util.FileDateTimeFormat));
+            string outputFileName = GenAttrSubmitDir + string.Format("/ga_{0}.csv", DateTime.Now.ToString(Util.FileDateTimeFormat));
             Util.CreateDirIfNotExists(Path.GetDirectoryName(outputFileName));
             string[] csv = new string[results.Length + 1];
             csv[0] = ReadHeader();
