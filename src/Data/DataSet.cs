@@ -295,11 +295,11 @@ namespace GenEngAttr.Data
         }
         public static ulong[] ReadColumnsULong(bool bTrain)
         {
-            return ReadColumnsULong(bTrain ? DataSet.GenAttrTrain : DataSet.GenAttrTest, 2, 2 + 39);
+            return ReadColumnsULong(bTrain ? DataSet.GenAttrTrain : DataSet.GenAttrTest, 2, 2 + NColumns);
         }
         public static string[] ReadColumnsNames()
         {
-            return ReadColumnsNames(DataSet.GenAttrTrain, 2, 2 + 39);
+            return ReadColumnsNames(DataSet.GenAttrTrain, 2, 2 + NColumns);
         }
 
         public static int[] ReadNNum(bool bTrain)
