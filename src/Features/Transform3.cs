@@ -16,7 +16,7 @@ namespace GenEngAttr.Features
         {
             Util.Print("Transform3Kernel {0}", DateTime.Now);
             List<int> polymers3 = new List<int>(polymers.Length);
-            List<int> pairs3 = new List<int>(plasmids.Length);
+            List<int> labs3 = new List<int>(plasmids.Length);
             List<int> counts3 = new List<int>(plasmids.Length);
             List<int> labsAtPolymer = new List<int>(DataSet.NLabs);
             List<float> weights3 = new List<float>(plasmids.Length);
@@ -38,7 +38,7 @@ namespace GenEngAttr.Features
                         if (j == labsAtPolymer.Count - 1 || labsAtPolymer[j] != labsAtPolymer[j + 1])
                         {
                             polymers3.Add(polymers[i]);
-                            pairs3.Add(labsAtPolymer[j]);
+                            labs3.Add(labsAtPolymer[j]);
                             counts3.Add(count);
                             nDiffs++;
                             count = 0;
@@ -51,7 +51,7 @@ namespace GenEngAttr.Features
                         weights3.Add(1.0f / nDiffs);
                 }
             }
-            return Util.MyTuple(polymers3.ToArray(), pairs3.ToArray(), counts3.ToArray(), weights3.ToArray());
+            return Util.MyTuple(polymers3.ToArray(), labs3.ToArray(), counts3.ToArray(), weights3.ToArray());
         }
 
         /// <summary>
@@ -61,7 +61,7 @@ namespace GenEngAttr.Features
         {
             Util.Print("Transform3KernelCVDevInt {0}", Util.MyToSecString(DateTime.Now));
             List<int> polymers3 = new List<int>(polymers.Length);
-            List<int> pairs3 = new List<int>(plasmids.Length);
+            List<int> labs3 = new List<int>(plasmids.Length);
             List<ushort> counts3 = new List<ushort>(plasmids.Length);
             List<int> labsAtPolymer = new List<int>(DataSet.NLabs);
             List<float> weights3 = new List<float>(plasmids.Length);
@@ -79,7 +79,7 @@ namespace GenEngAttr.Features
                         if (j == labsAtPolymer.Count - 1 || labsAtPolymer[j] != labsAtPolymer[j + 1])
                         {
                             polymers3.Add(polymers[i]);
-                            pairs3.Add(labsAtPolymer[j]);
+                            labs3.Add(labsAtPolymer[j]);
                             // Counts are narrowed to ushort and wrap above 65535 rows for one lab.
                             counts3.Add((ushort)count);
                             nDiffs++;
@@ -91,7 +91,7 @@ namespace GenEngAttr.Features
                         weights3.Add(1.0f / nDiffs);
                 }
             }
-            return Util.MyTuple(polymers3.ToArray(), pairs3.ToArray(), counts3.ToArray(), weights3.ToArray());
+            return Util.MyTuple(polymers3.ToArray(), labs3.ToArray(), counts3.ToArray(), weights3.ToArray());
         }
 
     }
