@@ -32,20 +32,11 @@ namespace GenEngAttr.Features
             int[] offsets2 = new int[order.Length];
             // Three separate passes apply the same permutation; each reads only one source list.
             for (int i = 0; i < order.Length; i++)
-            {
-                int j = order[i];
-                pieces2[i] = pieces[j];
-            }
+                pieces2[i] = pieces[order[i]];
             for (int i = 0; i < order.Length; i++)
-            {
-                int j = order[i];
-                plasmids2[i] = plasmids[j];
-            }
+                plasmids2[i] = plasmids[order[i]];
             for (int i = 0; i < order.Length; i++)
-            {
-                int j = order[i];
-                offsets2[i] = offsets[j];
-            }
+                offsets2[i] = offsets[order[i]];
             Util.Print("end of Re-Arrange {0}", Util.MyToSecString(DateTime.Now));
             return Util.MyTuple(pieces2, plasmids2, offsets2);
         }
